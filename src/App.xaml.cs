@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace WpfPCmate
+{
+    public partial class App : Application
+    {
+    }
+}
