@@ -14,7 +14,7 @@ namespace WpfPCmate
 
         public static int Apstatus;
 
-        public static SqlConnection connection = new SqlConnection("Data Source = sqlhost.example\\MYSERVER;  Initial Catalog = PCmate; Persist Security Info = true; User ID = sa; Password = \"<password>\"");
+        public static SqlConnection connection = new SqlConnection(Properties.Settings.Default.PCmateConnectionString);
 
 
         private SqlCommand command = new SqlCommand("", connection);

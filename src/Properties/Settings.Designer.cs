@@ -11,5 +11,15 @@ namespace WpfPCmate.Properties {
                 return defaultInstance;
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.ConnectionString)]
+        [global::System.Configuration.DefaultSettingValueAttribute("Data Source=localhost;Initial Catalog=PCmate;User ID=pcmate;Password=pcmate")]
+        public string PCmateConnectionString {
+            get {
+                return ((string)(this["PCmateConnectionString"]));
+            }
+        }
     }
 }
