@@ -69,7 +69,7 @@ namespace WpfPCmate
         public static string qrProfile = "select [ID_ActOfTransfer],[Date_ActOfTransfer],[Worker_ID],[Technic_ID],[Worker_Surname],[Worker_Name],[Worker_MiddleName]" +
                 ",[Post_ID],[Post_Title], [Model_Technic],[Delivery_Date],[Way_Use],[Maker_ID],[Type_ID],[Maker_Title], [Type_Title] from [dbo].[ActOfTransfer_Profile] ";
 
-        public static string qrReport = "SELECT [ID_Report], [Date_Report],[ActOfTransfer_ID],[ActOfUtilize_ID], [Date_ActOfTransfer] , [Date_ActOfUtilize]" +
+        public static string qrReport = "SELECT [ID_Report], [Date_Report],[dbo].[Report].[ActOfTransfer_ID],[ActOfUtilize_ID], [Date_ActOfTransfer] , [Date_ActOfUtilize]" +
             " FROM [dbo].[Report] inner join [dbo].[ActOfTransfer] on [dbo].[Report].[ActOfTransfer_ID] = [dbo].[ActOfTransfer].[ID_ActOfTransfer]" +
             " inner join [dbo].[ActOfUtilize] on [dbo].[Report].[ActOfUtilize_ID] = [dbo].[ActOfUtilize].[ID_ActOfUtilize]";
 
