@@ -234,9 +234,9 @@ namespace WpfPCmate
         #region Search
         private void btSearch_Click(object sender, RoutedEventArgs e)
         {
-            // Search needs exact, whole-value equality. It reads ItemArray indexes 1 to 7, so the
-            // query must return at least eight columns. Every match is made the selection in turn,
-            // so the last matching row ends up selected.
+            // Search needs exact, whole-value equality. It reads ItemArray indexes 1 to 5, the
+            // columns after the key that qrActOfTransfer returns. Every match is made the selection
+            // in turn, so the last matching row ends up selected.
             foreach (DataRowView rowView in dgActOfTransfer.ItemsSource)
             {
                 if (rowView.Row.ItemArray[1].ToString() == tbSearch.Text
@@ -244,8 +244,6 @@ namespace WpfPCmate
                     || rowView.Row.ItemArray[3].ToString() == tbSearch.Text
                     || rowView.Row.ItemArray[4].ToString() == tbSearch.Text
                     || rowView.Row.ItemArray[5].ToString() == tbSearch.Text
-                    || rowView.Row.ItemArray[6].ToString() == tbSearch.Text
-                    || rowView.Row.ItemArray[7].ToString() == tbSearch.Text
                     )
                 {
                     dgActOfTransfer.SelectedItem = rowView;

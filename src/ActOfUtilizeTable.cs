@@ -132,7 +132,7 @@ namespace WpfPCmate
             dBConnection.SupportFill();
             cbSupport_ID.ItemsSource = dBConnection.dtSupport.DefaultView;
             cbSupport_ID.SelectedValuePath = "ID_Support";
-            cbSupport_ID.DisplayMemberPath = "Support_Tytle";
+            cbSupport_ID.DisplayMemberPath = "State_Technic_Title";
         }
         #endregion Заполнение cb
 

@@ -204,12 +204,7 @@ namespace WpfPCmate
             foreach (DataRowView datarow in (DataView)dgMaker.ItemsSource)
             {
                 if (datarow.Row.ItemArray[1].ToString() == tbSearch.Text ||
-                    datarow.Row.ItemArray[2].ToString() == tbSearch.Text ||
-                    datarow.Row.ItemArray[3].ToString() == tbSearch.Text ||
-                    datarow.Row.ItemArray[4].ToString() == tbSearch.Text ||
-                    datarow.Row.ItemArray[5].ToString() == tbSearch.Text ||
-                    datarow.Row.ItemArray[6].ToString() == tbSearch.Text ||
-                    datarow.Row.ItemArray[7].ToString() == tbSearch.Text)
+                    datarow.Row.ItemArray[2].ToString() == tbSearch.Text)
                 {
                     dgMaker.SelectedItem = datarow;
                 }

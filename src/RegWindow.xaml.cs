@@ -21,6 +21,8 @@ namespace WpfPCmate
         private void btClose_Click(object sender, RoutedEventArgs e)
         {
             Autorization au = new Autorization();
+            au.Show();
+            Hide();
         }
 
         private void cbPost()

@@ -278,7 +278,7 @@ namespace WpfPCmate
             switch (e.Column.Header)
             {
                 case "Date_Report":
-                    e.Column.Header = "Состояние";
+                    e.Column.Header = "Дата отчета";
                     break;
                 case "Date_ActOfTransfer":
                     e.Column.Header = "Дата передачи";
@@ -298,15 +298,12 @@ namespace WpfPCmate
             // "15"; the last matching row wins the selection.
             foreach (DataRowView item in dgReport.ItemsSource)  //Поиск по значимым столбцам
             {
-                // Indices 1 to 7 assume the report view has at least eight columns, otherwise
-                // ItemArray indexing throws.
+                // Indices 1 to 5: the columns after the key that qrReport returns.
                 if ((item.Row.ItemArray[1].ToString() == tbSearch.Text) ||
                     (item.Row.ItemArray[2].ToString() == tbSearch.Text)||
                     (item.Row.ItemArray[3].ToString() == tbSearch.Text)|| 
                     (item.Row.ItemArray[4].ToString() == tbSearch.Text)||
-                    (item.Row.ItemArray[5].ToString() == tbSearch.Text) ||
-                    (item.Row.ItemArray[6].ToString() == tbSearch.Text) ||
-                    (item.Row.ItemArray[7].ToString() == tbSearch.Text))  
+                    (item.Row.ItemArray[5].ToString() == tbSearch.Text))  
                     dgReport.SelectedItem = item; //выделяем найденное значение
             }
         } 

@@ -239,7 +239,7 @@ namespace WpfPCmate
                     e.Column.Header = "Дата";
                     break;
                 case "Date_ActOfTransfer":
-                    e.Column.Header = "Дата утилизации";
+                    e.Column.Header = "Дата передачи";
                     break;
             }
         }
@@ -265,15 +265,12 @@ namespace WpfPCmate
             // matches the last one stays selected.
             foreach (DataRowView item in dgState_Technic.ItemsSource)  //Поиск по значимым столбцам
             {
-                // Indices 1 to 7 require at least eight columns in the state view, otherwise
-                // ItemArray indexing throws.
+                // Indices 1 to 5: the columns after the key that qrState_Technic returns.
                 if ((item.Row.ItemArray[1].ToString() == tbSearch.Text) ||
                     (item.Row.ItemArray[2].ToString() == tbSearch.Text) ||
                     (item.Row.ItemArray[3].ToString() == tbSearch.Text) ||
                     (item.Row.ItemArray[4].ToString() == tbSearch.Text) ||
-                    (item.Row.ItemArray[5].ToString() == tbSearch.Text) ||
-                    (item.Row.ItemArray[6].ToString() == tbSearch.Text) ||
-                    (item.Row.ItemArray[7].ToString() == tbSearch.Text))
+                    (item.Row.ItemArray[5].ToString() == tbSearch.Text))
                     dgState_Technic.SelectedItem = item; //выделяем найденное значение
             }
         }

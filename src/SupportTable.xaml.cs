@@ -118,7 +118,7 @@ namespace WpfPCmate
             DBconnection.WorkerFill();
             cbWorker_ID.ItemsSource = DBconnection.dtWorker.DefaultView;
             cbWorker_ID.SelectedValuePath = "ID_Worker";
-            cbWorker_ID.DisplayMemberPath = "Worker_Title";
+            cbWorker_ID.DisplayMemberPath = "Worker_Surname";
         }
         //combobox state_technic fill
         private void cbState_Technic()

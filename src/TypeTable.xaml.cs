@@ -115,7 +115,7 @@ namespace WpfPCmate
                 switch (str)
                 {
                     case "Type_Title":
-                        e.Column.Header = "Должность";
+                        e.Column.Header = "Вид";
                         break;
                 }
             }
