@@ -146,6 +146,11 @@ namespace WpfPCmate
         }
         #endregion btMaunWindow_Click
 
+        private void btClose_Click(object sender, RoutedEventArgs e)
+        {
+            Application.Current.Shutdown();
+        }
+
         #region События таблицы ActOfTransfer
         //update ActOfTransfer
         //delete ActOfTransfer

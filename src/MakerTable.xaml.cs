@@ -120,6 +120,11 @@ namespace WpfPCmate
             this.Visibility = Visibility.Hidden;
         }
 
+        private void btClose_Click(object sender, RoutedEventArgs e)
+        {
+            Application.Current.Shutdown();
+        }
+
         private void btInsert_Click(object sender, RoutedEventArgs e)
         {
             // The grid is refilled and the record count refreshed after the insert, because the

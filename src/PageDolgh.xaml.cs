@@ -207,5 +207,10 @@ namespace WpfPCmate
             mw.Show();
             this.Visibility = Visibility.Collapsed;
         }
+
+        private void btClose_Click(object sender, RoutedEventArgs e)
+        {
+            Application.Current.Shutdown();
+        }
     }
 }

@@ -172,6 +172,11 @@ namespace WpfPCmate
         }
         #endregion
 
+        private void btClose_Click(object sender, RoutedEventArgs e)
+        {
+            Application.Current.Shutdown();
+        }
+
         #region Вставка данных
         /// <summary>
         /// Both combo boxes must have a selection; with none, SelectedValue is null and the call

@@ -161,6 +161,11 @@ namespace WpfPCmate
         }
         #endregion
 
+        private void btClose_Click(object sender, RoutedEventArgs e)
+        {
+            Application.Current.Shutdown();
+        }
+
         #region Вставка данных
         /// <summary>
         /// The combo box needs a selection; a null SelectedValue throws here.

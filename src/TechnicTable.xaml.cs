@@ -136,6 +136,11 @@ namespace WpfPCmate
             MainWindow.Show();
             this.Visibility = Visibility.Collapsed;
         }
+
+        private void btClose_Click(object sender, RoutedEventArgs e)
+        {
+            Application.Current.Shutdown();
+        }
         //window load
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {

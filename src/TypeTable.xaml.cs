@@ -177,6 +177,11 @@ namespace WpfPCmate
             MainWindow.Show();
             this.Visibility = Visibility.Collapsed;
         }
+
+        private void btClose_Click(object sender, RoutedEventArgs e)
+        {
+            Application.Current.Shutdown();
+        }
     }
 
 }

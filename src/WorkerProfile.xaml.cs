@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -200,6 +201,15 @@ namespace WpfPCmate
             tbDate_Fail.Visibility = Visibility;
             tbInstructions.Visibility = Visibility;
             tbState_Technic_Title.Visibility = Visibility;
+            btInsert.Visibility = Visibility;
+        }
+
+        private void btInsert_Click(object sender, RoutedEventArgs e)
+        {
+            // The fault is recorded against the transfer selected in the grid.
+            DataRowView currentrowview = (DataRowView)dgProfile.SelectedItems[0];
+            procedures.spState_Technic_insert(tbState_Technic_Title.Text, tbInstructions.Text, tbDate_Fail.Text,
+                Convert.ToInt32(currentrowview["ID_ActOfTransfer"]));
         }
     }
 }

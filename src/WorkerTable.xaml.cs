@@ -130,6 +130,11 @@ namespace WpfPCmate
             Visibility = Visibility.Hidden;
         }
 
+        private void btClose_Click(object sender, RoutedEventArgs e)
+        {
+            Application.Current.Shutdown();
+        }
+
         private void Window_Loaded(object sender, RoutedEventArgs e) // метод обработки загрузки формы
         {
             // Kept in a field so change notifications and button refreshes rerun the same query.
