@@ -44,13 +44,19 @@ namespace WpfPCmate
                 " where [ID_Worker]=@ID_Worker";
             // The role comes from the row of the logged-in worker, so DBConnection.IDuser has to
             // be set before this window is created. If there is no matching row, ExecuteScalar
-            // returns null and ToString throws.
+            // returns null, Convert.ToString makes it "" and all three buttons are disabled.
             command.Parameters.AddWithValue("@ID_Worker", DBConnection.IDuser);
             // The connection is static and shared, so it has to be closed again before any other
-            // code here opens it. If the query throws, Close is never reached.
+            // code here opens it. Close runs in finally, even when the query throws.
             DBConnection.connection.Open();
-            result = command.ExecuteScalar().ToString();
-            DBConnection.connection.Close();
+            try
+            {
+                result = Convert.ToString(command.ExecuteScalar());
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
             // Post_Status chooses which actions stay enabled. 0 can only insert, 1 only update, 2
             // only delete. 3 cannot delete, 4 cannot update, 5 cannot insert. 6, or any value not
             // listed, keeps all three buttons.
@@ -78,6 +84,11 @@ namespace WpfPCmate
                     btInsert.IsEnabled = false;
                     break;
                 case "6":
+                    break;
+                case "":
+                    btInsert.IsEnabled = false;
+                    btUpdate.IsEnabled = false;
+                    btDelete.IsEnabled = false;
                     break;
             }
         }
@@ -157,8 +168,9 @@ namespace WpfPCmate
         //insert ActOfTransfer
         private void btInsert_Click(object sender, RoutedEventArgs e)
         {
-            // A null SelectedValue, meaning nothing picked in a combo box, throws here. The date
+            // A null SelectedValue, meaning nothing picked in a combo box, inserts nothing. The date
             // text is passed on exactly as typed, with no check.
+            if (cbWorker_ID.SelectedValue == null || cbTechnic_ID.SelectedValue == null) return;
             procedures.spActOfTransfer_insert(tbDate_ActOfTransfer.Text,
                   Convert.ToInt32(cbWorker_ID.SelectedValue.ToString()),
                   Convert.ToInt32(cbTechnic_ID.SelectedValue.ToString()));
@@ -168,7 +180,8 @@ namespace WpfPCmate
 
         private void btUpdate_Click(object sender, RoutedEventArgs e)
         {
-            // This assumes a grid row is selected. With no selection, SelectedItems[0] throws.
+            // Needs a selected grid row and both combo boxes; without them nothing changes.
+            if (dgActOfTransfer.SelectedItems.Count == 0 || cbWorker_ID.SelectedValue == null || cbTechnic_ID.SelectedValue == null) return;
             DataRowView dr = (DataRowView)dgActOfTransfer.SelectedItems[0];
             procedures.spActOfTransfer_update(Convert.ToInt32(dr["ID_ActOfTransfer"]),
                 tbDate_ActOfTransfer.Text,
@@ -179,6 +192,7 @@ namespace WpfPCmate
 
         private void btDelete_Click(object sender, RoutedEventArgs e)
         {
+            if (dgActOfTransfer.SelectedItems.Count == 0) return;
             MessageBoxResult showMessageBoxResult = MessageBox.Show("Удалить выбранную запись?", "Удаление записи", MessageBoxButton.YesNo, MessageBoxImage.Warning);
             if (showMessageBoxResult == MessageBoxResult.Yes)
             {
@@ -197,8 +211,14 @@ namespace WpfPCmate
             comand.CommandText = "SELECT COUNT(*) FROM [dbo].[ActOfTransfer]";
 
             DBConnection.connection.Open();
-            lblCountValue.Content = comand.ExecuteScalar().ToString();
-            DBConnection.connection.Close();
+            try
+            {
+                lblCountValue.Content = comand.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
         #endregion
         #endregion events ActOfTransfer

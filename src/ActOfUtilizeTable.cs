@@ -43,13 +43,19 @@ namespace WpfPCmate
                 " from [dbo].[Worker_Worker_Post]" +
                 " where [ID_Worker]=@ID_Worker";
             // The role comes from the logged-in worker's row. With no row, ExecuteScalar returns
-            // null and ToString throws.
+            // null, Convert.ToString makes it "" and all three buttons are disabled.
             command.Parameters.AddWithValue("@ID_Worker", DBConnection.IDuser);
             // The connection is static and shared with the other windows, so it must be closed
-            // right after the query. An exception skips that Close.
+            // right after the query, in finally, even when it throws.
             DBConnection.connection.Open();
-            result = command.ExecuteScalar().ToString();
-            DBConnection.connection.Close();
+            try
+            {
+                result = Convert.ToString(command.ExecuteScalar());
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
             // Same role rules as the transfer window. 0 can only insert, 1 only update, 2 only
             // delete. 3, 4 and 5 each drop one action. 6, or any value not listed, keeps all three
             // buttons.
@@ -77,6 +83,11 @@ namespace WpfPCmate
                     btInsert.IsEnabled = false;
                     break;
                 case "6":
+                    break;
+                case "":
+                    btInsert.IsEnabled = false;
+                    btUpdate.IsEnabled = false;
+                    btDelete.IsEnabled = false;
                     break;
             }
         }
@@ -158,7 +169,8 @@ namespace WpfPCmate
         private void btInsert_Click(object sender, RoutedEventArgs e)
         {
             // The first number is the support ID and the second is the transfer act ID, in that
-            // order. Either combo box left empty throws.
+            // order. Either combo box left empty inserts nothing.
+            if (cbSupport_ID.SelectedValue == null || cbActOfTransfer_ID.SelectedValue == null) return;
             procedures.spActOfUtilize_insert(tbDate_ActOfUtilize.Text,
                   Convert.ToInt32(cbSupport_ID.SelectedValue.ToString()),
                   Convert.ToInt32(cbActOfTransfer_ID.SelectedValue.ToString()));
@@ -168,7 +180,8 @@ namespace WpfPCmate
 
         private void btUpdate_Click(object sender, RoutedEventArgs e)
         {
-            // This throws if no grid row is selected.
+            // Nothing changes if no grid row is selected or a combo box is empty.
+            if (dgActOfUtilize.SelectedItems.Count == 0 || cbSupport_ID.SelectedValue == null || cbActOfTransfer_ID.SelectedValue == null) return;
             DataRowView dr = (DataRowView)dgActOfUtilize.SelectedItems[0];
             procedures.spActOfUtilize_update(Convert.ToInt32(dr["ID_ActOfUtilize"]),
                 tbDate_ActOfUtilize.Text,
@@ -179,6 +192,7 @@ namespace WpfPCmate
 
         private void btDelete_Click(object sender, RoutedEventArgs e)
         {
+            if (dgActOfUtilize.SelectedItems.Count == 0) return;
             MessageBoxResult showMessageBoxResult = MessageBox.Show("Удалить выбранную запись?", "Удаление записи", MessageBoxButton.YesNo, MessageBoxImage.Warning);
             if (showMessageBoxResult == MessageBoxResult.Yes)
             {
@@ -196,8 +210,14 @@ namespace WpfPCmate
             comand.CommandText = "SELECT COUNT(*) FROM [dbo].[ActOfUtilize]";
 
             DBConnection.connection.Open();
-            lblCountValue.Content = comand.ExecuteScalar().ToString();
-            DBConnection.connection.Close();
+            try
+            {
+                lblCountValue.Content = comand.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
         #endregion
         #endregion events ActOfUtilize

@@ -82,13 +82,19 @@ namespace WpfPCmate
         public void dbEnterAu(string login, string password)
         {
             connection.Open();
-            command.CommandText = "SELECT count(*) FROM [dbo].[Authorization_Table] where [Login_User] = @login and [Password_User] = @password";
-            command.Parameters.Clear();
-            command.Parameters.AddWithValue("@login", (object)login ?? DBNull.Value);
-            command.Parameters.AddWithValue("@password", (object)password ?? DBNull.Value);
-            ID_User = Convert.ToInt32(command.ExecuteScalar().ToString());
-            command.Parameters.Clear();
-            connection.Close();
+            try
+            {
+                command.CommandText = "SELECT count(*) FROM [dbo].[Authorization_Table] where [Login_User] = @login and [Password_User] = @password";
+                command.Parameters.Clear();
+                command.Parameters.AddWithValue("@login", (object)login ?? DBNull.Value);
+                command.Parameters.AddWithValue("@password", (object)password ?? DBNull.Value);
+                ID_User = Convert.ToInt32(command.ExecuteScalar().ToString());
+                command.Parameters.Clear();
+            }
+            finally
+            {
+                connection.Close();
+            }
         }
 
         /// <summary>
@@ -101,9 +107,15 @@ namespace WpfPCmate
             command.Parameters.AddWithValue("@login", (object)login ?? DBNull.Value);
             command.Parameters.AddWithValue("@password", (object)password ?? DBNull.Value);
             connection.Open();
-            IDuser = Convert.ToInt32(command.ExecuteScalar().ToString());
-            command.Parameters.Clear();
-            connection.Close();
+            try
+            {
+                IDuser = Convert.ToInt32(command.ExecuteScalar().ToString());
+                command.Parameters.Clear();
+            }
+            finally
+            {
+                connection.Close();
+            }
         }
 
         private void dtFill(DataTable table, string query)
@@ -113,8 +125,14 @@ namespace WpfPCmate
             SqlDependency.Start(connection.ConnectionString);
             command.CommandText = query;
             connection.Open();
-            table.Load(command.ExecuteReader());
-            connection.Close();
+            try
+            {
+                table.Load(command.ExecuteReader());
+            }
+            finally
+            {
+                connection.Close();
+            }
         }
 
         /// <summary>
@@ -215,9 +233,15 @@ namespace WpfPCmate
             command.Parameters.Clear();
             command.Parameters.AddWithValue("@login", (object)login ?? DBNull.Value);
             connection.Open();
-            Dostup = command.ExecuteScalar().ToString();
-            command.Parameters.Clear();
-            connection.Close();
+            try
+            {
+                Dostup = command.ExecuteScalar().ToString();
+                command.Parameters.Clear();
+            }
+            finally
+            {
+                connection.Close();
+            }
         }
 
         /// <summary>
@@ -226,10 +250,16 @@ namespace WpfPCmate
         public string WorkerID(int IDrecord)
         {
             string wID = "";
-            command.CommandText = "select [ID_Worker]  from [dbo].[Worker_Worker_Post] where [ID_Worker]=" + IDuser.ToString();
+            command.CommandText = "select [ID_Worker]  from [dbo].[Worker_Worker_Post] where [ID_Worker]=" + IDrecord.ToString();
             connection.Open();
-            wID = command.ExecuteScalar().ToString();
-            connection.Close();
+            try
+            {
+                wID = command.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                connection.Close();
+            }
             return wID;
         }
 
@@ -239,10 +269,16 @@ namespace WpfPCmate
         public string userInfo(int IDrecord)
         {
             string wPostTitle = "";
-            command.CommandText = "select [Post_Title]  from [dbo].[Worker_Worker_Post] where [ID_Worker]=" + IDuser.ToString();
+            command.CommandText = "select [Post_Title]  from [dbo].[Worker_Worker_Post] where [ID_Worker]=" + IDrecord.ToString();
             connection.Open();
-            wPostTitle = command.ExecuteScalar().ToString();
-            connection.Close();
+            try
+            {
+                wPostTitle = command.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                connection.Close();
+            }
             return wPostTitle;
         }
 
@@ -254,8 +290,14 @@ namespace WpfPCmate
             string wstatus = "";
             command.CommandText = "select [Worker_Status]  from [dbo].[Worker] where [ID_Worker]=" + IDuser.ToString();
             connection.Open();
-            wstatus = command.ExecuteScalar().ToString();
-            connection.Close();
+            try
+            {
+                wstatus = command.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                connection.Close();
+            }
             return wstatus;
         }
 
@@ -267,8 +309,14 @@ namespace WpfPCmate
             string post = "";
             command.CommandText = "select [Post_Status]  from [dbo].[Post] where [ID_Post]=" + IDuser.ToString();
             connection.Open();
-            post = command.ExecuteScalar().ToString();
-            connection.Close();
+            try
+            {
+                post = command.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                connection.Close();
+            }
             return post;
         }
 
@@ -280,8 +328,14 @@ namespace WpfPCmate
             string table = "";
             command.CommandText = "select [Post_Table]  from [dbo].[Worker_Worker_Post] where [ID_Worker]=" + IDuser.ToString();
             connection.Open();
-            table = command.ExecuteScalar().ToString();
-            connection.Close();
+            try
+            {
+                table = command.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                connection.Close();
+            }
             return table;
         }
 
@@ -293,8 +347,14 @@ namespace WpfPCmate
             string table = "";
             command.CommandText = "select [Worker_Table]  from [dbo].[Worker_Worker_Post] where [ID_Worker]=" + IDuser.ToString();
             connection.Open();
-            table = command.ExecuteScalar().ToString();
-            connection.Close();
+            try
+            {
+                table = command.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                connection.Close();
+            }
             return table;
         }
 
@@ -306,8 +366,14 @@ namespace WpfPCmate
             string table = "";
             command.CommandText = "select [Maker_Table]  from [dbo].[Worker_Worker_Post] where [ID_Worker]=" + IDuser.ToString();
             connection.Open();
-            table = command.ExecuteScalar().ToString();
-            connection.Close();
+            try
+            {
+                table = command.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                connection.Close();
+            }
             return table;
         }
 
@@ -319,8 +385,14 @@ namespace WpfPCmate
             string table = "";
             command.CommandText = "select [Type_Table]  from [dbo].[Worker_Worker_Post] where [ID_Worker]=" + IDuser.ToString();
             connection.Open();
-            table = command.ExecuteScalar().ToString();
-            connection.Close();
+            try
+            {
+                table = command.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                connection.Close();
+            }
             return table;
         }
 
@@ -332,8 +404,14 @@ namespace WpfPCmate
             string table = "";
             command.CommandText = "select [Technic_Table]  from [dbo].[Worker_Worker_Post] where [ID_Worker]=" + IDuser.ToString();
             connection.Open();
-            table = command.ExecuteScalar().ToString();
-            connection.Close();
+            try
+            {
+                table = command.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                connection.Close();
+            }
             return table;
         }
 
@@ -345,8 +423,14 @@ namespace WpfPCmate
             string table = "";
             command.CommandText = "select [ActOfTransfer_Table]  from [dbo].[Worker_Worker_Post] where [ID_Worker]=" + IDuser.ToString();
             connection.Open();
-            table = command.ExecuteScalar().ToString();
-            connection.Close();
+            try
+            {
+                table = command.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                connection.Close();
+            }
             return table;
         }
 
@@ -358,8 +442,14 @@ namespace WpfPCmate
             string table = "";
             command.CommandText = "select [State_Technic_Table]  from [dbo].[Worker_Worker_Post] where [ID_Worker]=" + IDuser.ToString();
             connection.Open();
-            table = command.ExecuteScalar().ToString();
-            connection.Close();
+            try
+            {
+                table = command.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                connection.Close();
+            }
             return table;
         }
 
@@ -371,8 +461,14 @@ namespace WpfPCmate
             string table = "";
             command.CommandText = "select [Support_Table]  from [dbo].[Worker_Worker_Post] where [ID_Worker]=" + IDuser.ToString();
             connection.Open();
-            table = command.ExecuteScalar().ToString();
-            connection.Close();
+            try
+            {
+                table = command.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                connection.Close();
+            }
             return table;
         }
 
@@ -384,8 +480,14 @@ namespace WpfPCmate
             string table = "";
             command.CommandText = "select [ActOfUtilize_Table]  from [dbo].[Worker_Worker_Post] where [ID_Worker]=" + IDuser.ToString();
             connection.Open();
-            table = command.ExecuteScalar().ToString();
-            connection.Close();
+            try
+            {
+                table = command.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                connection.Close();
+            }
             return table;
         }
 
@@ -397,8 +499,14 @@ namespace WpfPCmate
             string table = "";
             command.CommandText = "select [Report]  from [dbo].[Worker_Worker_Post] where [ID_Worker]=" + IDuser.ToString();
             connection.Open();
-            table = command.ExecuteScalar().ToString();
-            connection.Close();
+            try
+            {
+                table = command.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                connection.Close();
+            }
             return table;
         }
 
@@ -411,8 +519,14 @@ namespace WpfPCmate
             string Surname = "";
             command.CommandText = "select [Worker_Surname] from [dbo].[Worker] where [ID_Worker]=" + IDuser.ToString();
             connection.Open();
-            Surname = command.ExecuteScalar().ToString();
-            connection.Close();
+            try
+            {
+                Surname = command.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                connection.Close();
+            }
             return Surname;
         }
 
@@ -424,8 +538,14 @@ namespace WpfPCmate
             string Name = "";
             command.CommandText = "select [Worker_Name] from [dbo].[Worker] where [ID_Worker]=" + IDuser.ToString();
             connection.Open();
-            Name = command.ExecuteScalar().ToString();
-            connection.Close();
+            try
+            {
+                Name = command.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                connection.Close();
+            }
             return Name;
         }
 
@@ -437,8 +557,14 @@ namespace WpfPCmate
             string MiddleName = "";
             command.CommandText = "select [Worker_MiddleName] from [dbo].[Worker] where [ID_Worker]=" + IDuser.ToString();
             connection.Open();
-            MiddleName = command.ExecuteScalar().ToString();
-            connection.Close();
+            try
+            {
+                MiddleName = command.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                connection.Close();
+            }
             return MiddleName;
         }
 
@@ -450,8 +576,14 @@ namespace WpfPCmate
             string SeriyaNomer = "";
             command.CommandText = "select [Worker_Seriya_Pasport] +' '+[Worker_Number_Pasport] from [dbo].[Worker] where [ID_Worker]=" + IDuser.ToString();
             connection.Open();
-            SeriyaNomer = command.ExecuteScalar().ToString();
-            connection.Close();
+            try
+            {
+                SeriyaNomer = command.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                connection.Close();
+            }
             return SeriyaNomer;
         }
     }

@@ -56,8 +56,14 @@ namespace WpfPCmate
             // The shared connection is opened and closed around each single call. Open throws if
             // the connection is already open, so no other code may hold it open when this runs.
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
         /// <summary>
         /// Same parameter set as spPost_insert plus the key of the row to change. Which row is
@@ -80,8 +86,14 @@ namespace WpfPCmate
             command.Parameters.AddWithValue("@ActOfUtilize_Table", ActOfUtilize_Table);
             command.Parameters.AddWithValue("@Report", Report);
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
         /// <summary>
         /// Only the key is sent. Any rules about rows that still refer to this post are left to the
@@ -92,8 +104,14 @@ namespace WpfPCmate
             commandConfig("Post_delete");
             command.Parameters.AddWithValue("@ID_Post", ID_Post);
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
 
         /// <summary>
@@ -113,8 +131,14 @@ namespace WpfPCmate
             command.Parameters.AddWithValue("@Worker_Status", Worker_Status);
             command.Parameters.AddWithValue("@Post_ID", Post_ID);
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
         public void spWorker_update(int ID_Worker, string Worker_Surname, string Worker_Name, string Worker_MiddleName, string Worker_Seriya_Pasport, string Worker_Number_Pasport, string Worker_Login, string Worker_Password, string Worker_Status, int Post_ID)
         {
@@ -130,16 +154,28 @@ namespace WpfPCmate
             command.Parameters.AddWithValue("@Worker_Status", Worker_Status);
             command.Parameters.AddWithValue("@Post_ID", Post_ID);
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
         public void spWorker_delete(int ID_Worker)
         {
             commandConfig("Worker_delete");
             command.Parameters.AddWithValue("@ID_Worker", ID_Worker);
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
 
         /// <summary>
@@ -152,8 +188,14 @@ namespace WpfPCmate
             command.Parameters.AddWithValue("@Maker_Title", Maker_Title);
             command.Parameters.AddWithValue("@Maker_State", Maker_State);
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
 
         public void spMaker_update(int ID_Maker, string Maker_Title, string Maker_State)
@@ -163,8 +205,14 @@ namespace WpfPCmate
             command.Parameters.AddWithValue("@Maker_Title", Maker_Title);
             command.Parameters.AddWithValue("@Maker_State", Maker_State);
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
 
         public void spMaker_delete(int ID_Maker)
@@ -172,16 +220,28 @@ namespace WpfPCmate
             commandConfig("Maker_delete");
             command.Parameters.AddWithValue("@ID_Maker", ID_Maker);
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
         public void spType_insert(string Type_Title)
         {
             commandConfig("Type_insert");
             command.Parameters.AddWithValue("@Type_Title", Type_Title);
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
         public void spType_update(int ID_Type, string Type_Title)
         {
@@ -189,16 +249,28 @@ namespace WpfPCmate
             command.Parameters.AddWithValue("@ID_Type", ID_Type);
             command.Parameters.AddWithValue("@Type_Title", Type_Title);
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
         public void spType_delete(int ID_Type)
         {
             commandConfig("Type_delete");
             command.Parameters.AddWithValue("@ID_Type", ID_Type);
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
         /// <summary>
         /// Delivery_Date is a string, so AddWithValue sends it as nvarchar. Turning it into a date
@@ -213,8 +285,14 @@ namespace WpfPCmate
             command.Parameters.AddWithValue("@Maker_ID", Maker_ID);
             command.Parameters.AddWithValue("@Type_ID", Type_ID);
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
         public void spTechnic_update(int ID_Technic, string Model_Technic, string Delivery_Date, string Way_Use, int Maker_ID, int Type_ID)
         {
@@ -226,16 +304,28 @@ namespace WpfPCmate
             command.Parameters.AddWithValue("@Maker_ID", Maker_ID);
             command.Parameters.AddWithValue("@Type_ID", Type_ID);
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
         public void spTechnic_delete(int ID_Technic)
         {
             commandConfig("Technic_delete");
             command.Parameters.AddWithValue("@ID_Technic", ID_Technic);
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
 
         /// <summary>
@@ -249,8 +339,14 @@ namespace WpfPCmate
             command.Parameters.AddWithValue("@Worker_ID", Worker_ID);
             command.Parameters.AddWithValue("@Technic_ID", Technic_ID);
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
         public void spActOfTransfer_update(int ID_ActOfTransfer, string Date_ActOfTransfer, int Worker_ID, int Technic_ID)
         {
@@ -260,16 +356,28 @@ namespace WpfPCmate
             command.Parameters.AddWithValue("@Worker_ID", Worker_ID);
             command.Parameters.AddWithValue("@Technic_ID", Technic_ID);
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
         public void spActOfTransfer_delete(int ID_ActOfTransfer)
         {
             commandConfig("ActOfTransfer_delete");
             command.Parameters.AddWithValue("@ID_ActOfTransfer", ID_ActOfTransfer);
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
 
         /// <summary>
@@ -284,8 +392,14 @@ namespace WpfPCmate
             command.Parameters.AddWithValue("@Date_Fail", Date_Fail);
             command.Parameters.AddWithValue("@ActOfTransfer_ID", ActOfTransfer_ID);
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
         public void spState_Technic_update(int ID_State_Technic, string State_Technic_Title, string Instructions, string Date_Fail, int ActOfTransfer_ID)
         {
@@ -296,16 +410,28 @@ namespace WpfPCmate
             command.Parameters.AddWithValue("@Date_Fail", Date_Fail);
             command.Parameters.AddWithValue("@ActOfTransfer_ID", ActOfTransfer_ID);
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
         public void spState_Technic_delete(int ID_State_Technic)
         {
             commandConfig("State_Technic_delete");
             command.Parameters.AddWithValue("@ID_State_Technic", ID_State_Technic);
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
 
         /// <summary>
@@ -322,8 +448,14 @@ namespace WpfPCmate
             command.Parameters.AddWithValue("@Worker_ID", Worker_ID);
             command.Parameters.AddWithValue("@State_Technic_ID", State_Technic_ID);
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
         public void spSupport_update(int ID_Support, string Survey_Date, string Reason, string Note, string Result, int Worker_ID, int State_Technic_ID)
         {
@@ -336,16 +468,28 @@ namespace WpfPCmate
             command.Parameters.AddWithValue("@Worker_ID", Worker_ID);
             command.Parameters.AddWithValue("@State_Technic_ID", State_Technic_ID);
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
         public void spSupport_delete(int ID_Support)
         {
             commandConfig("Support_delete");
             command.Parameters.AddWithValue("@ID_Support", ID_Support);
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
 
         /// <summary>
@@ -360,8 +504,14 @@ namespace WpfPCmate
             command.Parameters.AddWithValue("@Support_ID", Support_ID);
             command.Parameters.AddWithValue("@ActOfTransfer_ID", ActOfTransfer_ID);
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
         public void spActOfUtilize_update(int ID_ActOfUtilize, string Date_ActOfUtilize, int Support_ID, int ActOfTransfer_ID)
         {
@@ -371,16 +521,28 @@ namespace WpfPCmate
             command.Parameters.AddWithValue("@Support_ID", Support_ID);
             command.Parameters.AddWithValue("@ActOfTransfer_ID", ActOfTransfer_ID);
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
         public void spActOfUtilize_delete(int ID_ActOfUtilize)
         {
             commandConfig("ActOfUtilize_delete");
             command.Parameters.AddWithValue("@ID_ActOfUtilize", ID_ActOfUtilize);
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
 
         /// <summary>
@@ -394,8 +556,14 @@ namespace WpfPCmate
             command.Parameters.AddWithValue("@ActOfTransfer_ID", ActOfTransfer_ID);
             command.Parameters.AddWithValue("@ActOfUtilize_ID", ActOfUtilize_ID);
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
         public void spReport_update(int ID_Report, string Date_Report, int ActOfTransfer_ID, int ActOfUtilize_ID)
         {
@@ -405,16 +573,28 @@ namespace WpfPCmate
             command.Parameters.AddWithValue("@ActOfTransfer_ID", ActOfTransfer_ID);
             command.Parameters.AddWithValue("@ActOfUtilize_ID", ActOfUtilize_ID);
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
         public void spReport_delete(int ID_Report)
         {
             commandConfig("Report_delete");
             command.Parameters.AddWithValue("@ID_Report", ID_Report);
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
     }
 }

@@ -39,11 +39,17 @@ namespace WpfPCmate
             // The shared static connection is opened and closed around each query, so it must be
             // closed on entry to this constructor or Open throws.
             DBConnection.connection.Open();
-            // The value is compared as text, so a column value of 0 gives "0" and hides the
-            // button; any other value, including a DBNull that becomes "", leaves the button
-            // visible.
-            result = sql_command.ExecuteScalar().ToString();
-            DBConnection.connection.Close();
+            try
+            {
+                // The value is compared as text, so a column value of 0 gives "0" and hides the
+                // button; any other value, including a DBNull that becomes "", leaves the button
+                // visible.
+                result = sql_command.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
             switch (result)
             {
                 case "0":
@@ -55,8 +61,14 @@ namespace WpfPCmate
 
             sql_command.CommandText = "select [Worker_Table]  from [dbo].[Worker_Worker_Post] where [ID_Worker]=@id";
             DBConnection.connection.Open();
-            result = sql_command.ExecuteScalar().ToString();
-            DBConnection.connection.Close();
+            try
+            {
+                result = sql_command.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
             switch (result)
             {
                 case "0":
@@ -66,8 +78,14 @@ namespace WpfPCmate
 
             sql_command.CommandText = "select [Maker_Table]  from [dbo].[Worker_Worker_Post] where [ID_Worker]=@id";
             DBConnection.connection.Open();
-            result = sql_command.ExecuteScalar().ToString();
-            DBConnection.connection.Close();
+            try
+            {
+                result = sql_command.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
             switch (result)
             {
                 case "0":
@@ -77,8 +95,14 @@ namespace WpfPCmate
 
             sql_command.CommandText = "select [Type_Table]  from [dbo].[Worker_Worker_Post] where [ID_Worker]=@id";
             DBConnection.connection.Open();
-            result = sql_command.ExecuteScalar().ToString();
-            DBConnection.connection.Close();
+            try
+            {
+                result = sql_command.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
             switch (result)
             {
                 case "0":
@@ -88,8 +112,14 @@ namespace WpfPCmate
 
             sql_command.CommandText = "select [Technic_Table]  from [dbo].[Worker_Worker_Post] where [ID_Worker]=@id";
             DBConnection.connection.Open();
-            result = sql_command.ExecuteScalar().ToString();
-            DBConnection.connection.Close();
+            try
+            {
+                result = sql_command.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
             switch (result)
             {
                 case "0":
@@ -99,8 +129,14 @@ namespace WpfPCmate
 
             sql_command.CommandText = "select [ActOfTransfer_Table]  from [dbo].[Worker_Worker_Post] where [ID_Worker]=@id";
             DBConnection.connection.Open();
-            result = sql_command.ExecuteScalar().ToString();
-            DBConnection.connection.Close();
+            try
+            {
+                result = sql_command.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
             switch (result)
             {
                 case "0":
@@ -110,8 +146,14 @@ namespace WpfPCmate
 
             sql_command.CommandText = "select [State_Technic_Table]  from [dbo].[Worker_Worker_Post] where [ID_Worker]=@id";
             DBConnection.connection.Open();
-            result = sql_command.ExecuteScalar().ToString();
-            DBConnection.connection.Close();
+            try
+            {
+                result = sql_command.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
             switch (result)
             {
                 case "0":
@@ -121,8 +163,14 @@ namespace WpfPCmate
 
             sql_command.CommandText = "select [Support_Table]  from [dbo].[Worker_Worker_Post] where [ID_Worker]=@id";
             DBConnection.connection.Open();
-            result = sql_command.ExecuteScalar().ToString();
-            DBConnection.connection.Close();
+            try
+            {
+                result = sql_command.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
             switch (result)
             {
                 case "0":
@@ -132,8 +180,14 @@ namespace WpfPCmate
 
             sql_command.CommandText = "select [ActOfUtilize_Table]  from [dbo].[Worker_Worker_Post] where [ID_Worker]=@id";
             DBConnection.connection.Open();
-            result = sql_command.ExecuteScalar().ToString();
-            DBConnection.connection.Close();
+            try
+            {
+                result = sql_command.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
             switch (result)
             {
                 case "0":
@@ -145,8 +199,14 @@ namespace WpfPCmate
             // button.
             sql_command.CommandText = "select [Report]  from [dbo].[Worker_Worker_Post] where [ID_Worker]=@id";
             DBConnection.connection.Open();
-            result = sql_command.ExecuteScalar().ToString();
-            DBConnection.connection.Close();
+            try
+            {
+                result = sql_command.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
             switch (result)
             {
                 case "0":

@@ -32,8 +32,14 @@ namespace WpfPCmate
             command.CommandText = "select [Post_Status]  from [dbo].[Worker_Worker_Post] where [ID_Worker]=@ID_Worker";
             command.Parameters.AddWithValue("@ID_Worker", DBConnection.IDuser);
             DBConnection.connection.Open();
-            post = command.ExecuteScalar().ToString();
-            DBConnection.connection.Close();
+            try
+            {
+                post = Convert.ToString(command.ExecuteScalar());
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
             // Each status disables the actions that role may not use: 0 can only add, 1 can only
             // edit, 2 can only delete, 3 cannot delete, 4 cannot edit and 5 cannot add. Any other
             // value leaves all three buttons enabled.
@@ -72,6 +78,11 @@ namespace WpfPCmate
                         btInsert.IsEnabled = false;
                         break;
                     }
+                case "":
+                    btInsert.IsEnabled = false;
+                    btUpdate.IsEnabled = false;
+                    btDelete.IsEnabled = false;
+                    break;
             }
         }
         void SystemChek()
@@ -136,6 +147,7 @@ namespace WpfPCmate
 
         private void btUpdate_Click(object sender, RoutedEventArgs e)
         {
+            if (dgMaker.SelectedItems.Count == 0) return;
             // Uses the first selected row. The text boxes give the new values; they are not loaded
             // from the row, so whatever they hold is written.
             DataRowView row = (DataRowView)dgMaker.SelectedItems[0];
@@ -145,6 +157,7 @@ namespace WpfPCmate
 
         private void btDelete_Click(object sender, RoutedEventArgs e)
         {
+            if (dgMaker.SelectedItems.Count == 0) return;
             // Deletes only after the user confirms. The count below is refreshed either way.
             MessageBoxResult result = MessageBox.Show("Удалить выбранную запись?", "Удаление записи", MessageBoxButton.YesNo, MessageBoxImage.Warning);
             if (result == MessageBoxResult.Yes)
@@ -164,8 +177,14 @@ namespace WpfPCmate
             SqlCommand sql = new SqlCommand("", DBConnection.connection);
             sql.CommandText = "SELECT COUNT(*) FROM [dbo].[Maker]";
             DBConnection.connection.Open();
-            lblCountValue.Content = sql.ExecuteScalar().ToString();
-            DBConnection.connection.Close();
+            try
+            {
+                lblCountValue.Content = sql.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {

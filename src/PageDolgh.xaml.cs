@@ -37,11 +37,17 @@ namespace WpfPCmate
             command.CommandText = "select [Post_Status]  from [dbo].[Worker_Worker_Post] where [ID_Worker]=@ID_Worker";
             command.Parameters.AddWithValue("@ID_Worker", DBConnection.IDuser);
             DBConnection.connection.Open();
-            // The scalar is the current user's Post_Status, stored as the status combo box index,
-            // so each value is one of the seven access levels.
-            str = command.ExecuteScalar().ToString();
-
-            DBConnection.connection.Close();
+            try
+            {
+                // The scalar is the current user's Post_Status, stored as the status combo box index,
+                // so each value is one of the seven access levels; with no row it is null, and the ""
+                // that Convert.ToString makes of it disables all three buttons.
+                str = Convert.ToString(command.ExecuteScalar());
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
             // Each case disables the buttons its level lacks. For example, "0" ("Добавление")
             // leaves only Insert enabled, and "6" ("Полный доступ") leaves all three enabled. Any
             // other value changes nothing.
@@ -70,6 +76,11 @@ namespace WpfPCmate
                     break;
                 case "6":
 
+                    break;
+                case "":
+                    btInsert.IsEnabled = false;
+                    btUpdate.IsEnabled = false;
+                    btDelete.IsEnabled = false;
                     break;
             }
         }
@@ -127,6 +138,7 @@ namespace WpfPCmate
 
         private void btUpdate_Click(object sender, RoutedEventArgs e)
         {
+            if (dgPost.SelectedItems.Count == 0) return;
             // The ID of the first selected row identifies which post is overwritten.
             DataRowView currentrowview = (DataRowView)dgPost.SelectedItems[0];
             procedures.spPost_update(Convert.ToInt32(currentrowview["ID_Post"]), this.tbPost_Title.Text, cbPost_Status.SelectedIndex,
@@ -146,6 +158,7 @@ namespace WpfPCmate
 
         private void btDelete_Click(object sender, RoutedEventArgs e)
         {
+            if (dgPost.SelectedItems.Count == 0) return;
             // Deletion happens only after explicit confirmation; any answer other than Yes leaves
             // the data untouched.
             MessageBoxResult result = MessageBox.Show("Удалить выбранную запись?", "Удаление записи", MessageBoxButton.YesNo, MessageBoxImage.Warning);
@@ -163,8 +176,14 @@ namespace WpfPCmate
             SqlCommand wrkrCount = new SqlCommand("", DBConnection.connection);
             wrkrCount.CommandText = "SELECT COUNT(*) FROM [dbo].[Worker]";
             DBConnection.connection.Open();
-            lblCountValue.Content = wrkrCount.ExecuteScalar().ToString();
-            DBConnection.connection.Close();
+            try
+            {
+                lblCountValue.Content = wrkrCount.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
 
         private void dgDolgh_AutoGeneratingColumn(object sender, DataGridAutoGeneratingColumnEventArgs e)

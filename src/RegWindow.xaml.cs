@@ -42,12 +42,18 @@ namespace WpfPCmate
             DBConnection bc = new DBConnection();
             bc.dbEnterAu(this.tbLogin.Text, this.tbPassword.Text);
 
-            // An empty login stops registration before anything is inserted.
-            switch (this.tbLogin.Text)
+            // An empty login or password stops registration before anything is inserted.
+            switch (this.tbPassword.Text.Length == 0 ? "" : this.tbLogin.Text)
             {
                 case "":
                     MessageBox.Show("Логин или пароль не указаны! \n Повторите попытку ввода!", "Авторизация", MessageBoxButton.OK, MessageBoxImage.Warning);
                     return;
+            }
+            // So does a post left unchosen.
+            if (this.cbPost_ID.SelectedValue == null)
+            {
+                MessageBox.Show("Должность не выбрана! \n Выберите должность!", "Регистрация", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
             }
 
             if (DBConnection.ID_User == 0)
@@ -85,16 +91,16 @@ namespace WpfPCmate
 
         private void tbApplicant_Seriya_Pasport_MouseEnter(object sender, MouseEventArgs e)
         {
-            // The sample text is shown only while the field is empty, so typed data is never
-            // replaced.
+            // The sample is shown as a tooltip while the field is empty, so it never becomes part of
+            // the typed or saved data.
             if (this.tbSeriya.Text.Length == 0)
-                this.tbSeriya.Text = "Пример: 4515";
+                this.tbSeriya.ToolTip = "Пример: 4515";
         }
 
         private void tbApplicant_Number_Pasport_MouseEnter(object sender, MouseEventArgs e)
         {
             if (this.tbNumber.Text.Length == 0)
-                this.tbNumber.Text = "Пример: 348896";
+                this.tbNumber.ToolTip = "Пример: 348896";
         }
 
         private void Window_Loaded(object sender, RoutedEventArgs e)

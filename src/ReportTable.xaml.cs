@@ -34,10 +34,16 @@ namespace WpfPCmate
             command.CommandText ="select [Post_Status]  from [dbo].[Worker_Worker_Post] where [ID_Worker]=@ID_Worker";
             command.Parameters.AddWithValue("@ID_Worker", DBConnection.IDuser);
             DBConnection.connection.Open();
-            // ExecuteScalar returns null when the worker has no post row, and ToString on it
-            // throws before any button is set.
-            str_Post = command.ExecuteScalar().ToString();
-            DBConnection.connection.Close();
+            try
+            {
+                // ExecuteScalar returns null when the worker has no post row; Convert.ToString makes
+                // it "", which disables all three buttons.
+                str_Post = Convert.ToString(command.ExecuteScalar());
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
             switch (str_Post)
             {
                     case "0": //директор
@@ -85,6 +91,11 @@ namespace WpfPCmate
                     // Post "6" keeps all three buttons; a post value outside "0" to "6" also
                     // leaves every button enabled.
                     break;
+                    case "":
+                        btInsert.IsEnabled = false;
+                        btUpdate.IsEnabled = false;
+                        btDelete.IsEnabled = false;
+                        break;
             }
 
 
@@ -179,11 +190,12 @@ namespace WpfPCmate
 
         #region Вставка данных
         /// <summary>
-        /// Both combo boxes must have a selection; with none, SelectedValue is null and the call
-        /// throws.
+        /// Both combo boxes must have a selection; with none, SelectedValue is null and nothing is
+        /// inserted.
         /// </summary>
         private void btInsert_Click(object sender, RoutedEventArgs e)
         {
+            if (cbActOfTransfer_ID.SelectedValue == null || cbActOfUtilize_ID.SelectedValue == null) return;
 
             //Вызываем процедуру передавая ей данные
             procedures.spReport_insert(
@@ -201,7 +213,8 @@ namespace WpfPCmate
         #region Изменения данных
         private void btUpdate_Click(object sender, RoutedEventArgs e)
         {
-            // Needs a selected row; with none, index 0 is out of range.
+            // Needs a selected row and both combo boxes; without them nothing changes.
+            if (dgReport.SelectedItems.Count == 0 || cbActOfTransfer_ID.SelectedValue == null || cbActOfUtilize_ID.SelectedValue == null) return;
             DataRowView row = (DataRowView)dgReport.SelectedItems[0];
 
             //Вызываем процедуру передавая ей данные
@@ -220,6 +233,7 @@ namespace WpfPCmate
         #region Удаления данных
         private void btDelete_Click(object sender, RoutedEventArgs e)
         {
+            if (dgReport.SelectedItems.Count == 0) return;
             MessageBoxResult result = MessageBox.Show("Удалить выбранную запись?", "Удаление записи", MessageBoxButton.YesNo, MessageBoxImage.Warning);
             if (result == MessageBoxResult.Yes)
             {
@@ -249,8 +263,14 @@ namespace WpfPCmate
             SqlCommand command = new SqlCommand("", DBConnection.connection);
             command.CommandText = "SELECT COUNT(*) FROM [dbo].[Report]";
             DBConnection.connection.Open();
-            lblCountValue.Content = command.ExecuteScalar().ToString();
-            DBConnection.connection.Close();
+            try
+            {
+                lblCountValue.Content = command.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
 
         } 
         #endregion

@@ -39,9 +39,15 @@ namespace WpfPCmate
             command.CommandText = "select [Post_Status]  from [dbo].[Worker_Worker_Post] where [ID_Worker]=@ID_Worker";
             command.Parameters.AddWithValue("@ID_Worker", DBConnection.IDuser);
             DBConnection.connection.Open();
-            // If no post row exists, ExecuteScalar returns null and ToString throws.
-            str_Post = command.ExecuteScalar().ToString();
-            DBConnection.connection.Close();
+            try
+            {
+                // If no post row exists, ExecuteScalar returns null, which becomes "" and disables all buttons.
+                str_Post = Convert.ToString(command.ExecuteScalar());
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
             switch (str_Post)
             {
                 case "0": //директор
@@ -87,6 +93,11 @@ namespace WpfPCmate
 
 
                     // Post "6" and any unlisted value keep all buttons enabled.
+                    break;
+                case "":
+                    btInsert.IsEnabled = false;
+                    btUpdate.IsEnabled = false;
+                    btDelete.IsEnabled = false;
                     break;
             }
 
@@ -168,10 +179,11 @@ namespace WpfPCmate
 
         #region Вставка данных
         /// <summary>
-        /// The combo box needs a selection; a null SelectedValue throws here.
+        /// The combo box needs a selection; with a null SelectedValue nothing is inserted.
         /// </summary>
         private void btInsert_Click(object sender, RoutedEventArgs e)
         {
+            if (cbActOfTransfer_ID.SelectedValue == null) return;
 
             //Вызываем процедуру передавая ей данные
             procedures.spState_Technic_insert(
@@ -188,7 +200,8 @@ namespace WpfPCmate
         #region Изменения данных
         private void btUpdate_Click(object sender, RoutedEventArgs e)
         {
-            // A row must be selected; otherwise index 0 is out of range.
+            // A row and an act of transfer must be selected; otherwise nothing changes.
+            if (dgState_Technic.SelectedItems.Count == 0 || cbActOfTransfer_ID.SelectedValue == null) return;
             DataRowView row = (DataRowView)dgState_Technic.SelectedItems[0];
 
             //Вызываем процедуру передавая ей данные
@@ -208,6 +221,7 @@ namespace WpfPCmate
         #region Удаления данных
         private void btDelete_Click(object sender, RoutedEventArgs e)
         {
+            if (dgState_Technic.SelectedItems.Count == 0) return;
             MessageBoxResult result = MessageBox.Show("Удалить выбранную запись?", "Удаление записи", MessageBoxButton.YesNo, MessageBoxImage.Warning);
             if (result == MessageBoxResult.Yes)
             {

@@ -39,13 +39,19 @@ namespace WpfPCmate
             // The post is read after InitializeComponent because the switch below disables buttons
             // that only exist once the XAML is loaded.
             string post = "";
-            // ExecuteScalar returns null when the worker has no row here, and the ToString call
-            // then throws before the window is shown.
+            // ExecuteScalar returns null when the worker has no row here; Convert.ToString makes it
+            // "", and the switch then disables all three buttons.
             command.CommandText = "select [Post_Status]  from [dbo].[Worker_Worker_Post] where [ID_Worker]=@ID_Worker";
             command.Parameters.AddWithValue("@ID_Worker", DBConnection.IDuser);
             DBConnection.connection.Open();
-            post = command.ExecuteScalar().ToString();
-            DBConnection.connection.Close();
+            try
+            {
+                post = Convert.ToString(command.ExecuteScalar());
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
             // Each post code from 0 to 5 disables some mix of insert, update and delete; 6 and any
             // unlisted value leave all three buttons enabled.
             switch (post)
@@ -72,6 +78,11 @@ namespace WpfPCmate
                     btInsert.IsEnabled = false;
                     break;
                 case "6":
+                    break;
+                case "":
+                    btInsert.IsEnabled = false;
+                    btUpdate.IsEnabled = false;
+                    btDelete.IsEnabled = false;
                     break;
             }
         }
@@ -192,15 +203,22 @@ namespace WpfPCmate
             SqlCommand statistic = new SqlCommand("", DBConnection.connection);
             statistic.CommandText = "SELECT COUNT(*) FROM [dbo].[Support]";
             DBConnection.connection.Open();
-            lblCountValue.Content = statistic.ExecuteScalar().ToString();
-            DBConnection.connection.Close();
+            try
+            {
+                lblCountValue.Content = statistic.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
 
         //Button Insert
         private void btInsert_Click(object sender, RoutedEventArgs e)
         {
-            // Both combo boxes need a selection; SelectedValue is null otherwise and ToString
-            // throws before the procedure is called.
+            // Both combo boxes need a selection; SelectedValue is null otherwise and the procedure
+            // is not called.
+            if (cbWorker_ID.SelectedValue == null || cbState_Technic_ID.SelectedValue == null) return;
             procedures.spSupport_insert(tbSurvey_Date.Text, tbReason.Text, tbNote.Text, tbResult.Text,
                 Convert.ToInt32(cbWorker_ID.SelectedValue.ToString()), Convert.ToInt32(cbState_Technic_ID.SelectedValue.ToString()));
             dgFill(QR);
@@ -211,7 +229,8 @@ namespace WpfPCmate
         //Button Update
         private void btUpdate_Click(object sender, RoutedEventArgs e)
         {
-            // Uses the first selected row; with nothing selected, indexing SelectedItems throws.
+            // Uses the first selected row; with nothing selected, or a combo box empty, nothing changes.
+            if (dgSupport.SelectedItems.Count == 0 || cbWorker_ID.SelectedValue == null || cbState_Technic_ID.SelectedValue == null) return;
             var updateTechnic = (DataRowView)dgSupport.SelectedItems[0];
             procedures.spSupport_update(Convert.ToInt32(updateTechnic["ID_Support"]), tbSurvey_Date.Text, tbReason.Text, tbNote.Text, tbResult.Text,
                 Convert.ToInt32(cbWorker_ID.SelectedValue.ToString()), Convert.ToInt32(cbState_Technic_ID.SelectedValue.ToString()));
@@ -220,6 +239,7 @@ namespace WpfPCmate
         //Button delete
         private void btDelete_Click(object sender, RoutedEventArgs e)
         {
+            if (dgSupport.SelectedItems.Count == 0) return;
             MessageBoxResult result = MessageBox.Show("Удалить выбранную запись?", "Удаление записи", MessageBoxButton.YesNo, MessageBoxImage.Warning);
             switch (result)
             {

@@ -37,13 +37,19 @@ namespace WpfPCmate
             else Close();
             // The post is read after InitializeComponent because the switch disables buttons that
             // only exist once the XAML is loaded. A missing worker row makes ExecuteScalar return
-            // null and ToString throw.
+            // null, which becomes "" and disables all three buttons.
             string post = "";
             command.CommandText = "select [Post_Status]  from [dbo].[Worker_Worker_Post] where [ID_Worker]=@ID_Worker";
             command.Parameters.AddWithValue("@ID_Worker", DBConnection.IDuser);
             DBConnection.connection.Open();
-            post = command.ExecuteScalar().ToString();
-            DBConnection.connection.Close();
+            try
+            {
+                post = Convert.ToString(command.ExecuteScalar());
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
             // Post codes 0 to 5 each disable some mix of insert, update and delete; 6 and any
             // unlisted value enable all three.
             switch (post)
@@ -70,6 +76,11 @@ namespace WpfPCmate
                     btInsert.IsEnabled = false;
                     break;
                 case "6":
+                    break;
+                case "":
+                    btInsert.IsEnabled = false;
+                    btUpdate.IsEnabled = false;
+                    btDelete.IsEnabled = false;
                     break;
             }
         }
@@ -160,15 +171,21 @@ namespace WpfPCmate
             SqlCommand statistic = new SqlCommand("", DBConnection.connection);
             statistic.CommandText = "SELECT COUNT(*) FROM [dbo].[Technic]";
             DBConnection.connection.Open();
-            lblCountValue.Content = statistic.ExecuteScalar().ToString();
-            DBConnection.connection.Close();
+            try
+            {
+                lblCountValue.Content = statistic.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
 
         //Button Insert
         private void btInsert_Click(object sender, RoutedEventArgs e)
         {
-            // Both maker and type must be selected, or SelectedValue.ToString throws before the
-            // insert.
+            // Both maker and type must be selected, or nothing is inserted.
+            if (cbMaker_ID.SelectedValue == null || cbType_ID.SelectedValue == null) return;
             procedures.spTechnic_insert(tbModel_Technic.Text, tbDelivery_Date.Text, tbWay_Use.Text,
                 Convert.ToInt32(cbMaker_ID.SelectedValue.ToString()), Convert.ToInt32(cbType_ID.SelectedValue.ToString()));
             dgFill(QR);
@@ -177,7 +194,8 @@ namespace WpfPCmate
         //Button Update
         private void btUpdate_Click(object sender, RoutedEventArgs e)
         {
-            // The first selected row is updated; with no selection, SelectedItems[0] throws.
+            // The first selected row is updated; with no selection, or maker or type empty, nothing is.
+            if (dgTechnic.SelectedItems.Count == 0 || cbMaker_ID.SelectedValue == null || cbType_ID.SelectedValue == null) return;
             var updateTechnic = (DataRowView)dgTechnic.SelectedItems[0];
             procedures.spTechnic_update(Convert.ToInt32(updateTechnic["ID_Technic"]), tbModel_Technic.Text, tbDelivery_Date.Text, tbWay_Use.Text,
                 Convert.ToInt32(cbMaker_ID.SelectedValue.ToString()), Convert.ToInt32(cbType_ID.SelectedValue.ToString()));
@@ -186,6 +204,7 @@ namespace WpfPCmate
         //Button delete
         private void btDelete_Click(object sender, RoutedEventArgs e)
         {
+            if (dgTechnic.SelectedItems.Count == 0) return;
             MessageBoxResult result = MessageBox.Show("Удалить выбранную запись?", "Удаление записи", MessageBoxButton.YesNo, MessageBoxImage.Warning);
             switch (result)
             {

@@ -35,13 +35,19 @@ namespace WpfPCmate
             }
             else Close();
             // Buttons are disabled only after InitializeComponent has created them. A worker with
-            // no post row makes ExecuteScalar return null and ToString throw.
+            // no post row makes ExecuteScalar return null, which becomes "" and disables all three.
             string post = "";
             command.CommandText = "select [Post_Status]  from [dbo].[Worker_Worker_Post] where [ID_Worker]=@ID_Worker";
             command.Parameters.AddWithValue("@ID_Worker", DBConnection.IDuser);
             DBConnection.connection.Open();
-            post = command.ExecuteScalar().ToString();
-            DBConnection.connection.Close();
+            try
+            {
+                post = Convert.ToString(command.ExecuteScalar());
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
             // Codes 0 to 5 disable some of insert, update and delete; 6 and unknown codes leave
             // all three enabled.
             switch (post)
@@ -68,6 +74,11 @@ namespace WpfPCmate
                     btInsert.IsEnabled = false;
                     break;
                 case "6":
+                    break;
+                case "":
+                    btInsert.IsEnabled = false;
+                    btUpdate.IsEnabled = false;
+                    btDelete.IsEnabled = false;
                     break;
             }
         }
@@ -137,7 +148,8 @@ namespace WpfPCmate
         //Button Update
         private void btUpdate_Click(object sender, RoutedEventArgs e)
         {
-            // Uses the first selected row; with no selection, indexing SelectedItems throws.
+            // Uses the first selected row; with no selection nothing changes.
+            if (dgType.SelectedItems.Count == 0) return;
             var updateType = (DataRowView)dgType.SelectedItems[0];
             procedures.spType_update(Convert.ToInt32(updateType["ID_Type"]), tbType_Title.Text);
             dgFill(QR);
@@ -145,6 +157,7 @@ namespace WpfPCmate
         //Button delete
         private void btDelete_Click(object sender, RoutedEventArgs e)
         {
+            if (dgType.SelectedItems.Count == 0) return;
             MessageBoxResult result = MessageBox.Show("Удалить выбранную запись?", "Удаление записи", MessageBoxButton.YesNo, MessageBoxImage.Warning);
             switch (result)
             {

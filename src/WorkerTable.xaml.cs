@@ -46,9 +46,15 @@ namespace WpfPCmate
                                                    " where [ID_Worker]=" +
                                                    DBConnection.IDuser.ToString(); //для проверки доступа
             DBConnection.connection.Open();
-            // With no matching row, ExecuteScalar returns null and ToString throws.
-            Status = command.ExecuteScalar().ToString();
-            DBConnection.connection.Close();
+            try
+            {
+                // With no matching row, ExecuteScalar returns null, which becomes "" and disables all three buttons.
+                Status = Convert.ToString(command.ExecuteScalar());
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
             // Enabled actions by status: 0 insert, 1 update, 2 delete, 3 insert and update, 4
             // insert and delete, 5 update and delete. For 6 or any other value all three buttons
             // stay enabled.
@@ -76,6 +82,11 @@ namespace WpfPCmate
                     btInsert.IsEnabled = false;
                     break;
                 case "6":
+                    break;
+                case "":
+                    btInsert.IsEnabled = false;
+                    btUpdate.IsEnabled = false;
+                    btDelete.IsEnabled = false;
                     break;
                 default:
                     break;
@@ -150,18 +161,22 @@ namespace WpfPCmate
             // Counts every Worker row, regardless of what the grid shows.
             command.CommandText = "SELECT COUNT(*) FROM [dbo].[Worker]";
             DBConnection.connection.Open();
-            lblCountValue.Content = command.ExecuteScalar().ToString();
-            DBConnection.connection.Close();
+            try
+            {
+                lblCountValue.Content = command.ExecuteScalar().ToString();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
 
         }
 
         private void btInsert_Click(object sender, RoutedEventArgs e)// обработчик записи таблицы в БД
         {
-
-
-            // If no post is chosen, SelectedValue is null and this throws before the procedure
-            // runs. The status combo passes its display text, which WorkerProfile compares
-            // exactly.
+            // If no post is chosen, nothing is inserted. The status combo passes its display text,
+            // which WorkerProfile compares exactly.
+            if (cbPost_ID.SelectedValue == null) return;
             procedures.spWorker_insert(tbWorker_Surname.Text, tbWorker_Name.Text,
                 tbWorker_MiddleName.Text,  tbWorker_Seriya_Pasport.Text,
             tbWorker_Number_Pasport.Text, tbWorker_Login.Text, tbWorker_Password.Text, cbWorker_Status.Text,
@@ -175,7 +190,7 @@ namespace WpfPCmate
         private void btUpdate_Click(object sender, RoutedEventArgs e)// обработчик обновления записи в таблице в БД
         {
             // Acts only on the first selected row. ID_Worker is read by column name, not by index.
-            if (dgWorker.SelectedItems.Count == 0) return;
+            if (dgWorker.SelectedItems.Count == 0 || cbPost_ID.SelectedValue == null) return;
             DataRowView row = (DataRowView)dgWorker.SelectedItems[0];
 
             procedures.spWorker_update(Convert.ToInt32(row["ID_Worker"]), tbWorker_Surname.Text, tbWorker_Name.Text,

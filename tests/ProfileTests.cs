@@ -1,3 +1,4 @@
+using System;
 using System.Data;
 using System.Linq;
 using Xunit;
@@ -38,6 +39,14 @@ namespace WpfPCmate.Tests
             }
             var row = Assert.Single(connection.dtProfile.Rows.Cast<DataRow>());
             Assert.Equal(transfer, row["ID_ActOfTransfer"]);
+        }
+
+        [Fact]
+        public void LookupOfAMissingWorkerClosesTheConnection()
+        {
+            var connection = new DBConnection();
+            Assert.ThrowsAny<Exception>(() => connection.WorkerStatus(0));
+            Assert.Equal("Принят", connection.WorkerStatus(1));
         }
 
         [Fact]

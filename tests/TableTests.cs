@@ -74,6 +74,8 @@ namespace WpfPCmate.Tests
             int technic = Technic(model);
             DataRow row = Row(Technics, "ID_Technic", technic);
             Assert.Equal(new DateOnly(2024, 1, 15), row["Delivery_Date"]);
+            // A delivery date the server can't read fails the insert and leaves the connection closed.
+            Assert.ThrowsAny<DbException>(() => Procedures.spTechnic_insert(model, "не дата", "Офис", (int)row["Maker_ID"], (int)row["Type_ID"]));
             Assert.Equal(row["Maker_ID"], Row(Makers, "Maker_Title", row["Maker_Title"])["ID_Maker"]);
             Assert.Equal(row["Type_ID"], Row(Types, "Type_Title", row["Type_Title"])["ID_Type"]);
             Procedures.spTechnic_update(technic, model + " 2", "2025-05-20", "Склад", (int)row["Maker_ID"], (int)row["Type_ID"]);
@@ -167,15 +169,8 @@ namespace WpfPCmate.Tests
         {
             int post = Post(Unique("Оператор"), 1, 1, 1, 1, 1, 1, 1, 1, 1, 1);
             Worker(Unique("Павлов"), post);
-            try
-            {
-                Assert.ThrowsAny<DbException>(() => Procedures.spPost_delete(post));
-            }
-            finally
-            {
-                // DBProcedure leaves the shared connection open when the procedure throws.
-                DBConnection.connection.Close();
-            }
+            Assert.ThrowsAny<DbException>(() => Procedures.spPost_delete(post));
+            // The refused delete closes the shared connection again, so the fill can open it.
             Assert.Single(Rows(Posts, "ID_Post", post));
         }
     }
