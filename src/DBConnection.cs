@@ -521,7 +521,7 @@ namespace WpfPCmate
             connection.Open();
             try
             {
-                Surname = command.ExecuteScalar().ToString();
+                Surname = Convert.ToString(command.ExecuteScalar());
             }
             finally
             {

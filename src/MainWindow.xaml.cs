@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -32,9 +33,9 @@ namespace WpfPCmate
             SqlCommand sql_command = new SqlCommand("", DBConnection.connection);
             sql_command.Parameters.AddWithValue("@id", DBConnection.IDuser);
 
-            // Every check reads one column of the same Worker_Worker_Post row, so that row must
-            // exist for IDuser; if no row matches, ExecuteScalar returns null and ToString throws
-            // before the window is shown.
+            // Every check reads one column of the same Worker_Worker_Post row; if no row matches
+            // IDuser, ExecuteScalar returns null, Convert.ToString makes it "" and the button is
+            // hidden as for 0.
             sql_command.CommandText = "select [Post_Table]  from [dbo].[Worker_Worker_Post] where [ID_Worker]=@id";
             // The shared static connection is opened and closed around each query, so it must be
             // closed on entry to this constructor or Open throws.
@@ -42,9 +43,8 @@ namespace WpfPCmate
             try
             {
                 // The value is compared as text, so a column value of 0 gives "0" and hides the
-                // button; any other value, including a DBNull that becomes "", leaves the button
-                // visible.
-                result = sql_command.ExecuteScalar().ToString();
+                // button, as "" does; any other value leaves the button visible.
+                result = Convert.ToString(sql_command.ExecuteScalar());
             }
             finally
             {
@@ -52,6 +52,7 @@ namespace WpfPCmate
             }
             switch (result)
             {
+                case "":
                 case "0":
                     // Hidden keeps the button's slot in the StackPanel, so the remaining buttons
                     // do not move up.
@@ -63,7 +64,7 @@ namespace WpfPCmate
             DBConnection.connection.Open();
             try
             {
-                result = sql_command.ExecuteScalar().ToString();
+                result = Convert.ToString(sql_command.ExecuteScalar());
             }
             finally
             {
@@ -71,6 +72,7 @@ namespace WpfPCmate
             }
             switch (result)
             {
+                case "":
                 case "0":
                     btWorker.Visibility = Visibility.Hidden;
                     break;
@@ -80,7 +82,7 @@ namespace WpfPCmate
             DBConnection.connection.Open();
             try
             {
-                result = sql_command.ExecuteScalar().ToString();
+                result = Convert.ToString(sql_command.ExecuteScalar());
             }
             finally
             {
@@ -88,6 +90,7 @@ namespace WpfPCmate
             }
             switch (result)
             {
+                case "":
                 case "0":
                     btMaker.Visibility = Visibility.Hidden;
                     break;
@@ -97,7 +100,7 @@ namespace WpfPCmate
             DBConnection.connection.Open();
             try
             {
-                result = sql_command.ExecuteScalar().ToString();
+                result = Convert.ToString(sql_command.ExecuteScalar());
             }
             finally
             {
@@ -105,6 +108,7 @@ namespace WpfPCmate
             }
             switch (result)
             {
+                case "":
                 case "0":
                     btType.Visibility = Visibility.Hidden;
                     break;
@@ -114,7 +118,7 @@ namespace WpfPCmate
             DBConnection.connection.Open();
             try
             {
-                result = sql_command.ExecuteScalar().ToString();
+                result = Convert.ToString(sql_command.ExecuteScalar());
             }
             finally
             {
@@ -122,6 +126,7 @@ namespace WpfPCmate
             }
             switch (result)
             {
+                case "":
                 case "0":
                     btTechnic.Visibility = Visibility.Hidden;
                     break;
@@ -131,7 +136,7 @@ namespace WpfPCmate
             DBConnection.connection.Open();
             try
             {
-                result = sql_command.ExecuteScalar().ToString();
+                result = Convert.ToString(sql_command.ExecuteScalar());
             }
             finally
             {
@@ -139,6 +144,7 @@ namespace WpfPCmate
             }
             switch (result)
             {
+                case "":
                 case "0":
                     btActOfTransfer.Visibility = Visibility.Hidden;
                     break;
@@ -148,7 +154,7 @@ namespace WpfPCmate
             DBConnection.connection.Open();
             try
             {
-                result = sql_command.ExecuteScalar().ToString();
+                result = Convert.ToString(sql_command.ExecuteScalar());
             }
             finally
             {
@@ -156,6 +162,7 @@ namespace WpfPCmate
             }
             switch (result)
             {
+                case "":
                 case "0":
                     btState_Technic.Visibility = Visibility.Hidden;
                     break;
@@ -165,7 +172,7 @@ namespace WpfPCmate
             DBConnection.connection.Open();
             try
             {
-                result = sql_command.ExecuteScalar().ToString();
+                result = Convert.ToString(sql_command.ExecuteScalar());
             }
             finally
             {
@@ -173,6 +180,7 @@ namespace WpfPCmate
             }
             switch (result)
             {
+                case "":
                 case "0":
                     btSupport.Visibility = Visibility.Hidden;
                     break;
@@ -182,7 +190,7 @@ namespace WpfPCmate
             DBConnection.connection.Open();
             try
             {
-                result = sql_command.ExecuteScalar().ToString();
+                result = Convert.ToString(sql_command.ExecuteScalar());
             }
             finally
             {
@@ -190,6 +198,7 @@ namespace WpfPCmate
             }
             switch (result)
             {
+                case "":
                 case "0":
                     btActOfUtilize.Visibility = Visibility.Hidden;
                     break;
@@ -201,7 +210,7 @@ namespace WpfPCmate
             DBConnection.connection.Open();
             try
             {
-                result = sql_command.ExecuteScalar().ToString();
+                result = Convert.ToString(sql_command.ExecuteScalar());
             }
             finally
             {
@@ -209,6 +218,7 @@ namespace WpfPCmate
             }
             switch (result)
             {
+                case "":
                 case "0":
                     btReport.Visibility = Visibility.Hidden;
                     break;
