@@ -53,8 +53,9 @@ namespace WpfPCmate
             command.Parameters.AddWithValue("@Support_Table", Support_Table);
             command.Parameters.AddWithValue("@ActOfUtilize_Table", ActOfUtilize_Table);
             command.Parameters.AddWithValue("@Report", Report);
-            // The shared connection is opened and closed around each single call. Open throws if
-            // the connection is already open, so no other code may hold it open when this runs.
+            // The shared connection is opened and closed around each single call, closed in finally
+            // even when the call throws. Open throws if the connection is already open, so no
+            // other code may hold it open when this runs.
             DBConnection.connection.Open();
             try
             {
