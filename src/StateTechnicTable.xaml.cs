@@ -41,7 +41,8 @@ namespace WpfPCmate
             DBConnection.connection.Open();
             try
             {
-                // If no post row exists, ExecuteScalar returns null, which becomes "" and disables all buttons.
+                // If no post row exists, ExecuteScalar returns null, which becomes "" and disables
+                // all buttons.
                 str_Post = Convert.ToString(command.ExecuteScalar());
             }
             finally

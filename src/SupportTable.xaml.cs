@@ -229,7 +229,8 @@ namespace WpfPCmate
         //Button Update
         private void btUpdate_Click(object sender, RoutedEventArgs e)
         {
-            // Uses the first selected row; with nothing selected, or a combo box empty, nothing changes.
+            // Uses the first selected row; with nothing selected, or a combo box empty, nothing
+            // changes.
             if (dgSupport.SelectedItems.Count == 0 || cbWorker_ID.SelectedValue == null || cbState_Technic_ID.SelectedValue == null) return;
             var updateTechnic = (DataRowView)dgSupport.SelectedItems[0];
             procedures.spSupport_update(Convert.ToInt32(updateTechnic["ID_Support"]), tbSurvey_Date.Text, tbReason.Text, tbNote.Text, tbResult.Text,

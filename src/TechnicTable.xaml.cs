@@ -194,7 +194,8 @@ namespace WpfPCmate
         //Button Update
         private void btUpdate_Click(object sender, RoutedEventArgs e)
         {
-            // The first selected row is updated; with no selection, or maker or type empty, nothing is.
+            // The first selected row is updated; with no selection, or maker or type empty,
+            // nothing is.
             if (dgTechnic.SelectedItems.Count == 0 || cbMaker_ID.SelectedValue == null || cbType_ID.SelectedValue == null) return;
             var updateTechnic = (DataRowView)dgTechnic.SelectedItems[0];
             procedures.spTechnic_update(Convert.ToInt32(updateTechnic["ID_Technic"]), tbModel_Technic.Text, tbDelivery_Date.Text, tbWay_Use.Text,

@@ -206,7 +206,8 @@ namespace WpfPCmate
 
         private void btInsert_Click(object sender, RoutedEventArgs e)
         {
-            // The fault is recorded against the transfer selected in the grid; with none, nothing is sent.
+            // The fault is recorded against the transfer selected in the grid; with none, nothing
+            // is sent.
             if (dgProfile.SelectedItems.Count == 0) return;
             DataRowView currentrowview = (DataRowView)dgProfile.SelectedItems[0];
             procedures.spState_Technic_insert(tbState_Technic_Title.Text, tbInstructions.Text, tbDate_Fail.Text,

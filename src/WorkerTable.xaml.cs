@@ -48,7 +48,8 @@ namespace WpfPCmate
             DBConnection.connection.Open();
             try
             {
-                // With no matching row, ExecuteScalar returns null, which becomes "" and disables all three buttons.
+                // With no matching row, ExecuteScalar returns null, which becomes "" and disables
+                // all three buttons.
                 Status = Convert.ToString(command.ExecuteScalar());
             }
             finally
