@@ -147,15 +147,15 @@ namespace WpfPCmate
         }
         #endregion Заполнение cb
 
-        #region Событие кнопки btMaunWindow_Click
-        // событие кнопки btMaunWindow_Click
-        private void btMaunWindow_Click(object sender, RoutedEventArgs e)
+        #region Событие кнопки btMainWindow_Click
+        // событие кнопки btMainWindow_Click
+        private void btMainWindow_Click(object sender, RoutedEventArgs e)
         {
             MainWindow window = new MainWindow();
             window.Show();
             this.Visibility = System.Windows.Visibility.Hidden;
         }
-        #endregion btMaunWindow_Click
+        #endregion btMainWindow_Click
 
         private void btClose_Click(object sender, RoutedEventArgs e)
         {

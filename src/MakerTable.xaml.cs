@@ -124,7 +124,7 @@ namespace WpfPCmate
                 dgFill(QR);
         }
 
-        private void btMaunWindow_Click(object sender, RoutedEventArgs e)
+        private void btMainWindow_Click(object sender, RoutedEventArgs e)
         {
             MainWindow mainWindow = new MainWindow();
             mainWindow.Show();

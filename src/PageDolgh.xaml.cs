@@ -220,7 +220,7 @@ namespace WpfPCmate
             }
         }
 
-        private void btMaunWindow_Click(object sender, RoutedEventArgs e)
+        private void btMainWindow_Click(object sender, RoutedEventArgs e)
         {
             MainWindow mw = new MainWindow();
             mw.Show();

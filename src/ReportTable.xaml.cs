@@ -175,7 +175,7 @@ namespace WpfPCmate
         #endregion
 
         #region Перезод на главное окно
-        private void btMaunWindow_Click(object sender, RoutedEventArgs e)
+        private void btMainWindow_Click(object sender, RoutedEventArgs e)
         {
             MainWindow mainWindow = new MainWindow();
             mainWindow.Show();

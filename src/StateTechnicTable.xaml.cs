@@ -165,7 +165,7 @@ namespace WpfPCmate
 
 
         #region Перезод на главное окно
-        private void btMaunWindow_Click(object sender, RoutedEventArgs e)
+        private void btMainWindow_Click(object sender, RoutedEventArgs e)
         {
             MainWindow mainWindow = new MainWindow();
             mainWindow.Show();

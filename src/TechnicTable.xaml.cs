@@ -141,7 +141,7 @@ namespace WpfPCmate
         }
 
         //Return on MainWindow
-        private void btMaunWindow_Click(object sender, RoutedEventArgs e)
+        private void btMainWindow_Click(object sender, RoutedEventArgs e)
         {
             MainWindow MainWindow = new MainWindow();
             MainWindow.Show();

@@ -89,13 +89,13 @@ namespace WpfPCmate
                     Dispatcher.Invoke(action);
                     break;
                 case "Непринят":
-                    btWorkerProfile.Visibility = Visibility.Hidden;
+                    btMainWindow.Visibility = Visibility.Hidden;
                     lblPost.Visibility = Visibility.Hidden;
                     btSupport.Visibility = Visibility.Hidden;
                     dgProfile.Visibility = Visibility.Hidden;
                     break;
                 case "Не принят":
-                    btWorkerProfile.Visibility = Visibility.Hidden;
+                    btMainWindow.Visibility = Visibility.Hidden;
                     lblPost.Visibility = Visibility.Hidden;
                     btSupport.Visibility = Visibility.Hidden;
                     dgProfile.Visibility = Visibility.Hidden;
@@ -107,7 +107,7 @@ namespace WpfPCmate
 
         }
 
-        private void btWorkerProfile_Click(object sender, RoutedEventArgs e)
+        private void btMainWindow_Click(object sender, RoutedEventArgs e)
         {
             MainWindow winMain = new MainWindow();
             winMain.Show();

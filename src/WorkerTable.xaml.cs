@@ -135,7 +135,7 @@ namespace WpfPCmate
 
         }
 
-        private void btMaunWindow_Click(object sender, RoutedEventArgs e)//метод обработки нажатия на кнопку (вызов формы:MainWindow)
+        private void btMainWindow_Click(object sender, RoutedEventArgs e)//метод обработки нажатия на кнопку (вызов формы:MainWindow)
         {
             MainWindow mwin = new MainWindow();
             mwin.Show();
