@@ -8,7 +8,7 @@ using System.Windows.Controls;
 namespace WpfPCmate
 {
     /// <summary>
-    /// Логика взаимодействия для PageDolgh.xaml
+    /// Логика взаимодействия для PostTable.xaml
     /// </summary>
     public partial class PostTable : Window
     {
@@ -186,7 +186,7 @@ namespace WpfPCmate
             }
         }
 
-        private void dgDolgh_AutoGeneratingColumn(object sender, DataGridAutoGeneratingColumnEventArgs e)
+        private void dgPost_AutoGeneratingColumn(object sender, DataGridAutoGeneratingColumnEventArgs e)
         {
             switch (e.Column.Header as string)
             {
