@@ -112,7 +112,7 @@ namespace WpfPCmate
         /// <param name="qr">Запрос который отправится на сервер</param>
         private void dgFill(string qr)
         {
-            Action feelDg = () =>
+            Action fillDg = () =>
             {
                 DBConnection dbconnection = new DBConnection();
                 // The query goes through the static DBConnection.qrReport field that ReportFill
@@ -131,7 +131,7 @@ namespace WpfPCmate
             };
             // Change notifications arrive off the UI thread, so the grid is filled through the
             // dispatcher.
-            this.Dispatcher.Invoke(feelDg);
+            this.Dispatcher.Invoke(fillDg);
         }
         #endregion
 

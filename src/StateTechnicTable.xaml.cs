@@ -117,7 +117,7 @@ namespace WpfPCmate
         /// <param name="qr">Запрос который отправится на сервер</param>
         private void dgFill(string qr)
         {
-            Action feelDg = () =>
+            Action fillDg = () =>
             {
                 DBConnection dbconnection = new DBConnection();
                 // State_TechnicFill reads its query from the static qrState_Technic field, so it
@@ -133,7 +133,7 @@ namespace WpfPCmate
             };
             // Notifications come from a worker thread, so the grid is touched only through the
             // dispatcher.
-            this.Dispatcher.Invoke(feelDg);
+            this.Dispatcher.Invoke(fillDg);
         }
         #endregion
 

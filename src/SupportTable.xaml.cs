@@ -95,15 +95,15 @@ namespace WpfPCmate
             // marshalled onto the UI thread through the Dispatcher.
             Action action = delegate
             {
-                var technicConnection = new DBConnection();
+                var supportConnection = new DBConnection();
                 // The query text goes through a static field that SupportFill reads, so it must be
                 // set before the fill call.
                 DBConnection.qrSupport = qr;
-                technicConnection.SupportFill();
+                supportConnection.SupportFill();
                 // A notification fires once, so every refill subscribes this handler to the new
                 // dependency to keep the grid live.
-                technicConnection.Dependency.OnChange += new OnChangeEventHandler(Dependency_OnChange);
-                dgSupport.ItemsSource = technicConnection.dtSupport.DefaultView;
+                supportConnection.Dependency.OnChange += new OnChangeEventHandler(Dependency_OnChange);
+                dgSupport.ItemsSource = supportConnection.dtSupport.DefaultView;
                 // Column 0 holds ID_Support, which update and delete read from the row but which
                 // stays hidden from the user.
                 dgSupport.Columns[0].Visibility = Visibility.Collapsed;
@@ -143,8 +143,8 @@ namespace WpfPCmate
         //Return on MainWindow
         private void btMainWindow_Click(object sender, RoutedEventArgs e)
         {
-            MainWindow MainWindow = new MainWindow();
-            MainWindow.Show();
+            MainWindow mainWindow = new MainWindow();
+            mainWindow.Show();
             this.Visibility = Visibility.Collapsed;
         }
 
@@ -232,8 +232,8 @@ namespace WpfPCmate
             // Uses the first selected row; with nothing selected, or a combo box empty, nothing
             // changes.
             if (dgSupport.SelectedItems.Count == 0 || cbWorker_ID.SelectedValue == null || cbState_Technic_ID.SelectedValue == null) return;
-            var updateTechnic = (DataRowView)dgSupport.SelectedItems[0];
-            procedures.spSupport_update(Convert.ToInt32(updateTechnic["ID_Support"]), tbSurvey_Date.Text, tbReason.Text, tbNote.Text, tbResult.Text,
+            var updateSupport = (DataRowView)dgSupport.SelectedItems[0];
+            procedures.spSupport_update(Convert.ToInt32(updateSupport["ID_Support"]), tbSurvey_Date.Text, tbReason.Text, tbNote.Text, tbResult.Text,
                 Convert.ToInt32(cbWorker_ID.SelectedValue.ToString()), Convert.ToInt32(cbState_Technic_ID.SelectedValue.ToString()));
             dgFill(QR);
         }
@@ -245,8 +245,8 @@ namespace WpfPCmate
             switch (result)
             {
                 case MessageBoxResult.Yes:
-                    var updateTechnic = (DataRowView)dgSupport.SelectedItems[0];
-                    procedures.spSupport_delete(Convert.ToInt32(updateTechnic["ID_Support"]));
+                    var deleteSupport = (DataRowView)dgSupport.SelectedItems[0];
+                    procedures.spSupport_delete(Convert.ToInt32(deleteSupport["ID_Support"]));
                     dgFill(QR);
                     statisticFill();
                     break;

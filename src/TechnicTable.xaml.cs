@@ -143,8 +143,8 @@ namespace WpfPCmate
         //Return on MainWindow
         private void btMainWindow_Click(object sender, RoutedEventArgs e)
         {
-            MainWindow MainWindow = new MainWindow();
-            MainWindow.Show();
+            MainWindow mainWindow = new MainWindow();
+            mainWindow.Show();
             this.Visibility = Visibility.Collapsed;
         }
 
