@@ -16,7 +16,7 @@ namespace WpfPCmate
         private void btEnter_Click(object sender, RoutedEventArgs e)
         {
             DBConnection connection= new DBConnection();
-            // The outcome is read afterwards from the static DBConnection.ID_User, where 0 is
+            // The outcome is read afterwards from the static DBConnection.UserCount, where 0 is
             // treated as a failed login.
             connection.dbEnterAu(tbUser_Login.Text, tbUser_Password.Text);
 
@@ -29,7 +29,7 @@ namespace WpfPCmate
                         "\n Повторите попытку ввода!", "Авторизация", MessageBoxButton.OK, MessageBoxImage.Warning);
                     break;
                 default:
-                    switch (DBConnection.ID_User)
+                    switch (DBConnection.UserCount)
                     {
                         case 0:
                             MessageBox.Show("Не верно введён логин или пароль! " +

@@ -7,7 +7,7 @@ namespace WpfPCmate
 {
     internal class DBConnection
     {
-        public static int ID_User = 0;
+        public static int UserCount = 0;
         public static int IDrecord;
 
         public static int IDuser;
@@ -88,7 +88,7 @@ namespace WpfPCmate
                 command.Parameters.Clear();
                 command.Parameters.AddWithValue("@login", (object)login ?? DBNull.Value);
                 command.Parameters.AddWithValue("@password", (object)password ?? DBNull.Value);
-                ID_User = Convert.ToInt32(command.ExecuteScalar().ToString());
+                UserCount = Convert.ToInt32(command.ExecuteScalar().ToString());
                 command.Parameters.Clear();
             }
             finally

@@ -34,7 +34,7 @@ namespace WpfPCmate
             this.cbPost_ID.DisplayMemberPath = "Post_Title";
         }
         /// <summary>
-        /// Login lookup runs first; DBConnection.ID_User staying 0 is taken to mean the login is
+        /// Login lookup runs first; DBConnection.UserCount staying 0 is taken to mean the login is
         /// free.
         /// </summary>
         private void btReg_Click(object sender, RoutedEventArgs e)
@@ -56,7 +56,7 @@ namespace WpfPCmate
                 return;
             }
 
-            if (DBConnection.ID_User == 0)
+            if (DBConnection.UserCount == 0)
             {
                 // New employees are stored with status "Не принят". The post ID comes from the
                 // ID_Post value bound in cbPost.

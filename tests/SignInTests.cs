@@ -16,7 +16,7 @@ namespace WpfPCmate.Tests
         {
             var connection = new DBConnection();
             connection.dbEnterAu("admin", "admin");
-            Assert.True(DBConnection.ID_User > 0);
+            Assert.True(DBConnection.UserCount > 0);
             connection.dbEnter("admin", "admin");
             Assert.Equal("Иванов", connection.WorkerSurname(DBConnection.IDuser));
             connection.dtDostup("admin");
@@ -27,7 +27,7 @@ namespace WpfPCmate.Tests
         public void WrongPasswordFindsNoUser()
         {
             new DBConnection().dbEnterAu("admin", "wrong");
-            Assert.Equal(0, DBConnection.ID_User);
+            Assert.Equal(0, DBConnection.UserCount);
         }
 
         [Fact]
@@ -37,7 +37,7 @@ namespace WpfPCmate.Tests
             new DBProcedure().spWorker_insert("Петров", "Пётр", "Петрович", "4515", "348896", login, "secret", "Не принят", 1);
             var connection = new DBConnection();
             connection.dbEnterAu(login, "secret");
-            Assert.True(DBConnection.ID_User > 0);
+            Assert.True(DBConnection.UserCount > 0);
             connection.dbEnter(login, "secret");
             Assert.Equal("Не принят", connection.WorkerStatus(DBConnection.IDuser));
         }
