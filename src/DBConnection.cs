@@ -8,11 +8,8 @@ namespace WpfPCmate
     internal class DBConnection
     {
         public static int UserCount = 0;
-        public static int IDrecord;
 
         public static int IDuser;
-
-        public static int Apstatus;
 
         public static SqlConnection connection = new SqlConnection(Properties.Settings.Default.PCmateConnectionString);
 

@@ -201,18 +201,16 @@ namespace WpfPCmate
         /// </summary>
         private void dgMaker_AutoGeneratingColumn(object sender, DataGridAutoGeneratingColumnEventArgs e)
         {
-            var s = e.Column.Header;
-            string str = s as string;
-            if (str is string)
+            if (e.Column.Header is string str)
             {
                 switch (str)
                 {
-                    case ("Maker_Title"):
+                    case "Maker_Title":
                         {
                             e.Column.Header = "Наименование";
                             break;
                         }
-                    case ("Maker_State"):
+                    case "Maker_State":
                         {
                             e.Column.Header = "Страна производителя";
                             break;
@@ -225,7 +223,7 @@ namespace WpfPCmate
         {
             // Compares whole cell text for an exact, case-sensitive match and skips column 0, the
             // key. Each match replaces the selection, so the last matching row ends up selected.
-            foreach (DataRowView datarow in (DataView)dgMaker.ItemsSource)
+            foreach (DataRowView datarow in dgMaker.ItemsSource)
             {
                 if (datarow.Row.ItemArray[1].ToString() == tbSearch.Text ||
                     datarow.Row.ItemArray[2].ToString() == tbSearch.Text)

@@ -208,7 +208,7 @@ namespace WpfPCmate
 
         private void btSearch_Click(object sender, RoutedEventArgs e)
         {
-            foreach (DataRowView dr in (DataView)dgPost.ItemsSource)
+            foreach (DataRowView dr in dgPost.ItemsSource)
             {
                 // Only an exact, case-sensitive match on a whole cell in columns 1–7 counts. If
                 // several rows match, the last one stays selected.

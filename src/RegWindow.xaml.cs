@@ -12,7 +12,6 @@ namespace WpfPCmate
     public partial class RegWindow : Window
     {
         bool startup = true;
-        String QR = "";
         DBProcedure procedures = new DBProcedure();
         public RegWindow()
         {

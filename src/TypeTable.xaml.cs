@@ -119,9 +119,7 @@ namespace WpfPCmate
         //Changes the data columns
         private void dgType_AutoGeneratingColumn(object sender, DataGridAutoGeneratingColumnEventArgs e)
         {
-            object header = e.Column.Header;
-
-            if (header is string str)
+            if (e.Column.Header is string str)
             {
                 switch (str)
                 {

@@ -136,9 +136,8 @@ namespace WpfPCmate
                   "[Maker_Title], " +
                   "[Type_Title] from " +
                   "[dbo].[ActOfTransfer_Profile] " ;
-            string qps = "";
             // Restricts the rows to equipment transferred to the signed-in worker.
-            qps = QR + " where [Worker_ID] = '" + connection.WorkerID(DBConnection.IDuser) + "'";
+            string qps = QR + " where [Worker_ID] = '" + connection.WorkerID(DBConnection.IDuser) + "'";
       
 
 
